@@ -1,0 +1,39 @@
+using System.ComponentModel;
+using System.Net;
+using System.Windows;
+
+namespace BririRel.UI.Window
+{
+    /// <summary>
+    /// Interaction logic for UpdateProgress.xaml
+    /// </summary>
+    public partial class UpdateProgress
+    {
+        /// <summary>
+        /// Downloads file from <paramref name="address"/> and saves as <paramref name="fileName"/>. Displays a progress bar.
+        /// </summary>
+        public UpdateProgress(string address, string fileName)
+        {
+            InitializeComponent();
+            DataContext = this;
+            DragMove();
+
+            using (WebClient webClient = new WebClient())
+            {
+                webClient.DownloadProgressChanged += WebClient_DownloadProgressChanged;
+                webClient.DownloadFileCompleted += WebClient_DownloadFileCompleted;
+                webClient.DownloadFileTaskAsync(address, fileName);
+            }
+        }
+
+        private void WebClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
+        {
+            Close();
+        }
+
+        private void WebClient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+        {
+            progressBar.Value = e.ProgressPercentage;
+        }
+    }
+}
