@@ -275,7 +275,7 @@ namespace BririRel {
         #region Callbacks
 
         private void BtnServers_Click(object sender, RoutedEventArgs e) {
-            Servers serversWindow = new Servers() { Owner = this };
+            UI.Window.Servers serversWindow = new UI.Window.Servers() { Owner = this };
             bool? result = serversWindow.ShowDialog();
 
             // -Update server IP after window is closed instead of each time selection changes
@@ -313,7 +313,7 @@ namespace BririRel {
         }
 
         private void BtnDownloads_Click(object sender, RoutedEventArgs e) {
-            Downloads downloads = new Downloads() { Owner = this };
+            UI.Window.Downloads downloads = new UI.Window.Downloads() { Owner = this };
             downloads.ShowDialog();
         }
 

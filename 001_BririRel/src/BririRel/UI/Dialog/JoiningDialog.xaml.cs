@@ -9,7 +9,7 @@ namespace BririRel.UI.Dialog
     /// <summary>
     /// Interaction logic for JoiningDialog.xaml
     /// </summary>
-    public partial class JoiningDialog : Window
+    public partial class JoiningDialog : System.Windows.Window
     {
         System.Threading.CancellationTokenSource joinServerCancel;
         /// <summary>
@@ -17,7 +17,7 @@ namespace BririRel.UI.Dialog
         /// numplayers is below maxplayers, and false on cancel, on close or after repeated failed
         /// queries.
         /// </summary>
-        public JoiningDialog(Window window, string ip, int port)
+        public JoiningDialog(System.Windows.Window window, string ip, int port)
         {
             // set the window as parent
             Owner = window;

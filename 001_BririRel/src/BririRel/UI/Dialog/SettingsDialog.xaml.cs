@@ -8,7 +8,7 @@ namespace BririRel.UI.Dialog
     /// <summary>
     /// Interaction logic for SettingsDialog.xaml
     /// </summary>
-    public partial class SettingsDialog : Window
+    public partial class SettingsDialog : System.Windows.Window
     {
         public SettingsDialog()
         {
@@ -32,7 +32,7 @@ namespace BririRel.UI.Dialog
         /// <summary>
         /// Returns false when the dialog is cancelled or closed without OK.
         /// </summary>
-        public static bool ShowDialog(Window parent)
+        public static bool ShowDialog(System.Windows.Window parent)
         {
             return new SettingsDialog { Owner = parent }.ShowDialog().GetValueOrDefault();
         }
