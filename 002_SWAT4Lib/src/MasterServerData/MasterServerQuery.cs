@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using OpenGSQ;
 using SWAT4Lib.Query;
 
 namespace SWAT4Lib.MasterServerData {
@@ -148,7 +149,7 @@ namespace SWAT4Lib.MasterServerData {
         return null;
       }
 
-      return new Gamespy2(IP, QueryPort).Query();
+      return new GameSpy2(IP, QueryPort).GetStatus(GameSpy2.Request.Info).Info;
     }
   }
 }
