@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Threading;
 using BririRel.UI.Dialog;
 
 namespace BririRel {
@@ -20,6 +21,28 @@ namespace BririRel {
             // The dialog gets the main window as its owner only after that window has been
             // initialized.
             ExceptionDialog.ShowDialog(MainWindow.IsInitialized ? MainWindow : null, (Exception)e.ExceptionObject);
+        }
+
+        #endregion
+        #region Startup
+
+        /// <summary>
+        /// The update check runs once, before the main window.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e) {
+            base.OnStartup(e);
+
+            // The update dialogs must not end the application when they close.
+            ShutdownMode = ShutdownMode.OnExplicitShutdown;
+            Updater.Check();
+
+            // A shutdown that Check asked for is queued at a higher priority and runs first, and
+            // then this never does: no main window opens.
+            Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => {
+                ShutdownMode = ShutdownMode.OnLastWindowClose;
+                MainWindow = new MainWindow();
+                MainWindow.Show();
+            }));
         }
 
         #endregion

@@ -16,7 +16,6 @@ namespace BririRel.UI.Window
         {
             InitializeComponent();
             DataContext = this;
-            DragMove();
 
             using (WebClient webClient = new WebClient())
             {
