@@ -136,7 +136,7 @@ public class LauncherTests(InstallTree tree) : IClassFixture<InstallTree>
             "\0\u0002player_\0score_\0\0Rose \0" + "10\0Lily\05\0" +
             "\0\u0002team_t\0score_t\0\0SWAT\010\0Suspects\05\0")]);
 
-        var status = new GameSpy2("127.0.0.1", server.Port, 1000).GetStatus();
+        var status = new GameSpy2("127.0.0.1", server.Port).GetStatus();
 
         Assert.Equal(("2", "2"), (status.Info["numplayers"], status.Info["maxplayers"]));
         Assert.Equal(["Rose", "Lily"], status.Players.Select(player => player["player"]));

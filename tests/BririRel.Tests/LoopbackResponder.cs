@@ -10,25 +10,35 @@ namespace BririRel.Tests;
 sealed class LoopbackResponder : IDisposable
 {
     private readonly UdpClient socket = new(new IPEndPoint(IPAddress.Loopback, 0));
+    private volatile bool closed;
 
     public int Port => ((IPEndPoint)socket.Client.LocalEndPoint!).Port;
 
     public LoopbackResponder(Func<byte[], byte[]?> answer)
     {
-        Task.Run(async () =>
+        // A thread of its own, so that a busy thread pool can't delay the replies past a timeout.
+        new Thread(() =>
         {
             try
             {
                 while (true)
                 {
-                    var request = await socket.ReceiveAsync();
-                    if (answer(request.Buffer) is byte[] reply)
-                        await socket.SendAsync(reply, reply.Length, request.RemoteEndPoint);
+                    IPEndPoint? sender = null;
+                    byte[] request = socket.Receive(ref sender);
+                    // Closing the socket ends a waiting Receive with an empty datagram on Linux.
+                    if (closed)
+                        return;
+                    if (answer(request) is byte[] reply)
+                        socket.Send(reply, reply.Length, sender);
                 }
             }
             catch (Exception e) when (e is ObjectDisposedException or SocketException) { }
-        });
+        }) { IsBackground = true }.Start();
     }
 
-    public void Dispose() => socket.Dispose();
+    public void Dispose()
+    {
+        closed = true;
+        socket.Dispose();
+    }
 }

@@ -21,15 +21,17 @@ public class SWAT4LibTests
     [Fact]
     public void UnrealPingReplyIsParsedAndAZeroPingTakesTheElapsedTime()
     {
-        using var server = new LoopbackResponder(request =>
+        byte[]? request = null;
+        using var server = new LoopbackResponder(received =>
         {
-            Assert.Equal(Header(Unreal.Command.PING), request);
+            request = received;
             Thread.Sleep(60);
             return PingReply(0);
         });
 
         var info = new Unreal("127.0.0.1", server.Port).Query();
 
+        Assert.Equal(Header(Unreal.Command.PING), request);
         Assert.Equal("Rose's Server", info["ServerName"]);
         Assert.Equal("Fairfax Residence", info["MapName"]);
         Assert.Equal("VIP Escort", info["GameType"]);
@@ -74,16 +76,18 @@ public class SWAT4LibTests
     [Fact]
     public void ServerQueryReadsTheGameSpy2InfoAtTheQueryPort()
     {
-        using var gamespy = new LoopbackResponder(request =>
+        byte[]? request = null;
+        using var gamespy = new LoopbackResponder(received =>
         {
-            // Info only: FE FD 00, the request id, FF 00 00.
-            Assert.Equal(new byte[] { 0xFE, 0xFD, 0x00, 0xFF, 0x00, 0x00 }, request[..3].Concat(request[7..]));
-            return [0x00, .. request[3..7], .. Encoding.UTF8.GetBytes("hostname\0Rose's Server\0numplayers\03\0maxplayers\012\0\0")];
+            request = received;
+            return [0x00, .. received[3..7], .. Encoding.UTF8.GetBytes("hostname\0Rose's Server\0numplayers\03\0maxplayers\012\0\0")];
         });
 
         var server = new Server(1, "127.0.0.1", gamespy.Port - 1, -1, null, null, null, null, null, null, 0, 0, 0, null, null);
 
         var info = server.Query();
+        // Info only: FE FD 00, the request id, FF 00 00.
+        Assert.Equal(new byte[] { 0xFE, 0xFD, 0x00, 0xFF, 0x00, 0x00 }, request![..3].Concat(request[7..]));
         Assert.Equal("Rose's Server", info["hostname"]);
         Assert.Equal("3", info["numplayers"]);
         Assert.Equal("12", info["maxplayers"]);
