@@ -23,12 +23,9 @@ namespace BririRel.UI.Window
         /// <summary>
         /// A double-click on a row picks that server, as OK does.
         /// </summary>
-        private void DataGridServers_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void Row_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (dataGridServers.SelectedItem != null)
-            {
-                DialogResult = true;
-            }
+            DialogResult = true;
         }
     }
 }
