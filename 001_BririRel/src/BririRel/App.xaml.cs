@@ -18,9 +18,9 @@ namespace BririRel {
         }
 
         private void AppUnhandledException(object sender, UnhandledExceptionEventArgs e) {
-            // The dialog gets the main window as its owner only after that window has been
-            // initialized.
-            ExceptionDialog.ShowDialog(MainWindow.IsInitialized ? MainWindow : null, (Exception)e.ExceptionObject);
+            // The dialog is shown on the UI thread, and gets the main window as its owner only after
+            // that window has been created and initialized.
+            Dispatcher.Invoke(() => ExceptionDialog.ShowDialog(MainWindow?.IsInitialized == true ? MainWindow : null, (Exception)e.ExceptionObject));
         }
 
         #endregion

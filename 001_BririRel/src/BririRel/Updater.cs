@@ -73,18 +73,29 @@ namespace BririRel
                     // prompt user
                     if (new Update(latest).ShowDialog().Value == true)
                     {
-                        // write update to temp
+                        // write update to temp; a failed or cancelled download starts nothing
                         string tempPath = Path.GetTempPath() + myFileName;
-                        new UpdateProgress(latest.file, tempPath).ShowDialog();
+                        if (new UpdateProgress(latest.file, tempPath).ShowDialog() != true)
+                        {
+                            return;
+                        }
 
                         // spawn as admin and exit
-                        Process.Start(new ProcessStartInfo()
+                        try
                         {
-                            FileName = tempPath,
-                            Arguments = "-update \"" + myPath + "\"",
-                            Verb = "RunAs",
-                            UseShellExecute = true
-                        });
+                            Process.Start(new ProcessStartInfo()
+                            {
+                                FileName = tempPath,
+                                Arguments = "-update \"" + myPath + "\"",
+                                Verb = "RunAs",
+                                UseShellExecute = true
+                            });
+                        }
+                        catch (System.ComponentModel.Win32Exception)
+                        {
+                            // the administrator prompt was declined: this version keeps running
+                            return;
+                        }
                         Application.Current.Shutdown();
                     }
                 }

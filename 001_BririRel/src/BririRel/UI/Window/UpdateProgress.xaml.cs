@@ -11,6 +11,7 @@ namespace BririRel.UI.Window
     {
         /// <summary>
         /// Downloads file from <paramref name="address"/> and saves as <paramref name="fileName"/>. Displays a progress bar.
+        /// ShowDialog returns true only when the download finished without error.
         /// </summary>
         public UpdateProgress(string address, string fileName)
         {
@@ -27,7 +28,15 @@ namespace BririRel.UI.Window
 
         private void WebClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            Close();
+            // A window that the user closed first has already returned false.
+            if (IsVisible)
+            {
+                if (e.Error != null)
+                {
+                    MessageBox.Show(this, "Failed to download the update.\n" + e.Error.Message);
+                }
+                DialogResult = e.Error == null && !e.Cancelled;
+            }
         }
 
         private void WebClient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
