@@ -114,7 +114,8 @@ namespace BririRel {
             cmbInstallDir.Items.Clear();
             int selectIndex = 0;
             foreach (string installDir in Properties.Settings.Default.SwatInstallPaths) {
-                foreach (var dir in Directory.GetDirectories(installDir, "*", SearchOption.TopDirectoryOnly)) {
+                // A saved path that no longer exists adds no mods.
+                foreach (var dir in Directory.Exists(installDir) ? Directory.GetDirectories(installDir, "*", SearchOption.TopDirectoryOnly) : new string[0]) {
                     try {
                         var instDir = new InstallDir(dir);
                         cmbInstallDir.Items.Add(instDir);
@@ -213,8 +214,11 @@ namespace BririRel {
         }
 
         private void BtnInstallAMC_Click(object sender, RoutedEventArgs e) {
-            // tss and non-tss installs link to different mod pages.
-            OpenURL($"https://www.markmods.com/The_Mods/viewmod&modcatID=3&modID={(((InstallDir)cmbInstallDir.SelectedItem).tss ? "55" : "54")}/");
+            // tss and non-tss installs link to different mod pages; with no mod selected, nothing
+            // opens.
+            if (cmbInstallDir.SelectedItem is InstallDir mod) {
+                OpenURL($"https://www.markmods.com/The_Mods/viewmod&modcatID=3&modID={(mod.tss ? "55" : "54")}/");
+            }
         }
 
         private void BtnToggleAutoDownload_Click(object sender, RoutedEventArgs e) {
@@ -250,7 +254,10 @@ namespace BririRel {
                     int port = 10481;                                                         // -Swat4 default query port (game port + 1)
                     if (split.Length == 2) {
                         host = split[0];
-                        port = int.Parse(split[1]) + 1;
+                        // An empty or non-numeric port keeps the default query port.
+                        if (int.TryParse(split[1], out int gamePort)) {
+                            port = gamePort + 1;
+                        }
                     }
                     // The game starts only if this dialog returns true. With keep-trying off or no
                     // IP, it starts directly.
