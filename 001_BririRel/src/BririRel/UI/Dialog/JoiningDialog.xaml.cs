@@ -14,8 +14,8 @@ namespace BririRel.UI.Dialog
         System.Threading.CancellationTokenSource joinServerCancel;
         /// <summary>
         /// Polls ip:port over GameSpy2 on a worker thread. DialogResult becomes true once
-        /// numplayers is below maxplayers, and false on cancel, on close or after repeated failed
-        /// queries.
+        /// numplayers is below maxplayers, and false on cancel, on close, after repeated failed
+        /// queries or on any other error.
         /// </summary>
         public JoiningDialog(System.Windows.Window window, string ip, int port)
         {
@@ -90,16 +90,26 @@ namespace BririRel.UI.Dialog
                         System.Threading.Thread.Sleep(1000);
                     }
                 }
+                catch (Exception ex) when (!(ex is OperationCanceledException))
+                {
+                    // e.g. an unknown host name, or a reply without numplayers
+                    Application.Current.Dispatcher.Invoke(() => {
+                        DialogResult = false;
+                        _ = MessageBox.Show("Attempt to query the server has failed.\n" + ex.Message, "Query failed.", MessageBoxButton.OK, MessageBoxImage.Error);
+                    });
+                }
                 catch (Exception)
                 {
-                    // do nothing, the dialog result will be false by default
+                    // cancelled: do nothing, the dialog result will be false by default
                 }
                 finally
                 {
-                    // Nulling the source turns later ?.Cancel calls from the button and Closing
-                    // into no-ops.
-                    joinServerCancel.Dispose();
-                    joinServerCancel = null;
+                    // On the UI thread, so the button and Closing never cancel a disposed source.
+                    // Nulling it turns their later ?.Cancel calls into no-ops.
+                    Application.Current.Dispatcher.Invoke(() => {
+                        joinServerCancel.Dispose();
+                        joinServerCancel = null;
+                    });
                 }
             }, joinServerCancel.Token);
         }
