@@ -90,17 +90,17 @@ namespace BririRel.UI.Dialog
                         System.Threading.Thread.Sleep(1000);
                     }
                 }
-                catch (Exception ex) when (!(ex is OperationCanceledException))
+                catch (OperationCanceledException)
+                {
+                    // cancelled: do nothing, the dialog result will be false by default
+                }
+                catch (Exception ex)
                 {
                     // e.g. an unknown host name, or a reply without numplayers
                     Application.Current.Dispatcher.Invoke(() => {
                         DialogResult = false;
                         _ = MessageBox.Show("Attempt to query the server has failed.\n" + ex.Message, "Query failed.", MessageBoxButton.OK, MessageBoxImage.Error);
                     });
-                }
-                catch (Exception)
-                {
-                    // cancelled: do nothing, the dialog result will be false by default
                 }
                 finally
                 {
