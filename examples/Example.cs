@@ -1,6 +1,6 @@
 // Queries one server with the library: the Unreal PING and RULES answers and Server.Query().
-// dotnet run 002_SWAT4Lib/Example.cs -- <host> <unreal port> <gamespy 2 port>
-#:project src/SWAT4Lib.csproj
+// dotnet run examples/Example.cs -- <host> <unreal port> <gamespy 2 port>
+#:project ../src/SWAT4Lib/SWAT4Lib.csproj
 using SWAT4Lib.MasterServerData;
 using SWAT4Lib.Query;
 
