@@ -37,7 +37,7 @@ namespace BririRel.Model
                 }
                 catch (Exception e)
                 {
-                    _ = MessageBox.Show($"Failed to get downloads.\n{e.Message}");
+                    MessageBox.Show($"Failed to get downloads.\n{e.Message}");
                     instance = new Downloads
                     {
                         status = "error",

@@ -39,7 +39,7 @@ namespace BririRel.Model
                 exe = Path.Combine(Path.GetDirectoryName(directory), tss ? "ContentExpansion" : "Content", "System", tss ? "Swat4X.exe" : "Swat4.exe");
             }
 
-            _ = FileRequireExist(exe);
+            FileRequireExist(exe);
         }
 
         public override string ToString()

@@ -57,7 +57,7 @@ namespace BririRel.Model
                 }
                 catch (Exception e)
                 {
-                    _ = MessageBox.Show($"Failed to get news.\n{e.Message}");
+                    MessageBox.Show($"Failed to get news.\n{e.Message}");
                     instance = new News
                     {
                         status = "error",

@@ -33,7 +33,7 @@ namespace BririRel.Model
                 }
                 catch (Exception e)
                 {
-                    _ = MessageBox.Show($"Failed to get servers.\n{e.Message}");
+                    MessageBox.Show($"Failed to get servers.\n{e.Message}");
                     instance = new Servers
                     {
                         servers = new List<Server>()

@@ -49,7 +49,7 @@ namespace BririRel.UI.Dialog
                             // dialog.
                             Application.Current.Dispatcher.Invoke(() => {
                                 DialogResult = false;
-                                _ = MessageBox.Show("Attempt to query the server has failed.\nServer is probably offline or changing maps.", "Query failed.", MessageBoxButton.OK, MessageBoxImage.Error);
+                                MessageBox.Show("Attempt to query the server has failed.\nServer is probably offline or changing maps.", "Query failed.", MessageBoxButton.OK, MessageBoxImage.Error);
                             });
                             break;
                         }
@@ -99,7 +99,7 @@ namespace BririRel.UI.Dialog
                     // e.g. an unknown host name, or a reply without numplayers
                     Application.Current.Dispatcher.Invoke(() => {
                         DialogResult = false;
-                        _ = MessageBox.Show("Attempt to query the server has failed.\n" + ex.Message, "Query failed.", MessageBoxButton.OK, MessageBoxImage.Error);
+                        MessageBox.Show("Attempt to query the server has failed.\n" + ex.Message, "Query failed.", MessageBoxButton.OK, MessageBoxImage.Error);
                     });
                 }
                 finally

@@ -27,7 +27,7 @@ namespace BririRel.UI.Dialog
                 return;
             }
 
-            _ = MessageBox.Show(this, "SWAT 4 Installation Path must contain at least one path.", "Invalid settings.", MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show(this, "SWAT 4 Installation Path must contain at least one path.", "Invalid settings.", MessageBoxButton.OK, MessageBoxImage.Error);
         }
         /// <summary>
         /// Returns false when the dialog is cancelled or closed without OK.
