@@ -31,7 +31,7 @@ public sealed class InstallTree : IDisposable
     public string Write(string path, string text)
     {
         path = Path.Combine(Root, path);
-        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllText(path, text);
         return path;
     }

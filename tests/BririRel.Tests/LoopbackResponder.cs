@@ -12,9 +12,9 @@ sealed class LoopbackResponder : IDisposable
     private readonly UdpClient socket = new(new IPEndPoint(IPAddress.Loopback, 0));
     private volatile bool closed;
 
-    public int Port => ((IPEndPoint)socket.Client.LocalEndPoint!).Port;
+    public int Port => ((IPEndPoint)socket.Client.LocalEndPoint).Port;
 
-    public LoopbackResponder(Func<byte[], byte[]?> answer)
+    public LoopbackResponder(Func<byte[], byte[]> answer)
     {
         // A thread of its own, so that a busy thread pool can't delay the replies past a timeout.
         new Thread(() =>
@@ -23,7 +23,7 @@ sealed class LoopbackResponder : IDisposable
             {
                 while (true)
                 {
-                    IPEndPoint? sender = null;
+                    IPEndPoint sender = null;
                     byte[] request = socket.Receive(ref sender);
                     // Closing the socket ends a waiting Receive with an empty datagram on Linux.
                     if (closed)

@@ -21,7 +21,7 @@ public class SWAT4LibTests
     [Fact]
     public void UnrealPingReplyIsParsedAndAZeroPingTakesTheElapsedTime()
     {
-        byte[]? request = null;
+        byte[] request = null;
         using var server = new LoopbackResponder(received =>
         {
             request = received;
@@ -76,7 +76,7 @@ public class SWAT4LibTests
     [Fact]
     public void ServerQueryReadsTheGameSpy2InfoAtTheQueryPort()
     {
-        byte[]? request = null;
+        byte[] request = null;
         using var gamespy = new LoopbackResponder(received =>
         {
             request = received;
