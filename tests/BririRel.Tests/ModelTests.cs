@@ -12,7 +12,7 @@ public class ModelTests
     public void LatestNewsIsTheHighestKeyAndPostedIsUtc()
     {
         var news = JsonConvert.DeserializeObject<News>("{\"status\":\"ok\",\"total_items\":2,\"items\":{" +
-            NewsItem(1, "Older", "01.12.2020", "08:00:00") + "," + NewsItem(2, "Newest", "24.12.2020", "18:30:05") + "}}")!;
+            NewsItem(1, "Older", "01.12.2020", "08:00:00") + "," + NewsItem(2, "Newest", "24.12.2020", "18:30:05") + "}}");
 
         var latest = news.GetLatest();
 
@@ -23,7 +23,7 @@ public class ModelTests
     [Fact]
     public void NoNewsGivesThePlaceholderThatKeepsTheBannerHidden()
     {
-        var latest = JsonConvert.DeserializeObject<News>("{\"status\":\"ok\",\"total_items\":0,\"items\":{}}")!.GetLatest();
+        var latest = JsonConvert.DeserializeObject<News>("{\"status\":\"ok\",\"total_items\":0,\"items\":{}}").GetLatest();
 
         // The banner shows only when seenNews (-1 at first) is below the latest id.
         Assert.False(-1 < latest.id);
@@ -35,7 +35,7 @@ public class ModelTests
     {
         string Server(string name, int players) =>
             $"{{\"name_clean\":\"{name}\",\"address\":\"127.0.0.1:10480\",\"status\":{{\"player_num\":{players},\"player_max\":16}}}}";
-        var servers = JsonConvert.DeserializeObject<Servers>("{\"servers\":[" + Server("Ten", 10) + "," + Server("Nine", 9) + "," + Server("Two", 2) + "]}")!.servers;
+        var servers = JsonConvert.DeserializeObject<Servers>("{\"servers\":[" + Server("Ten", 10) + "," + Server("Nine", 9) + "," + Server("Two", 2) + "]}").servers;
 
         Assert.Equal(["Two", "Nine", "Ten"], servers.OrderBy(server => server.SortPlayers, StringComparer.Ordinal).Select(server => server.Name));
         Assert.Equal(["Ten", "Two", "Nine"], servers.OrderBy(server => server.Players, StringComparer.Ordinal).Select(server => server.Name));
